@@ -86,7 +86,7 @@ public class Bullet:MonoBehaviour
         }
     }
 
-    void Damage(Transform enemy)
+    protected virtual void Damage(Transform enemy)
     {
         Enemy e = enemy.GetComponent<Enemy>();
 
