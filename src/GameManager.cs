@@ -26,8 +26,8 @@ public class GameManager:MonoBehaviour
     }
 
     /// <summary>
-    /// Every frame with no enemies alive puts time back to 1x and clears the speed index, so the
-    /// chosen speed lasts only for one wave.
+    /// Every frame with no enemies alive puts time back to 1x, unless the game is paused, and clears
+    /// the speed index, so the chosen speed lasts only for one wave.
     /// </summary>
     private void Update()
     {
@@ -42,7 +42,8 @@ public class GameManager:MonoBehaviour
             nextWave.SetActive(true);
             speedUpTxt.SetActive(false);
             speedUp2Txt.SetActive(false);
-            Time.timeScale = 1;
+            if (!pauseMenu.activeSelf)
+                Time.timeScale = 1;
             currentSpeedIterator = 0;
         }
     }
@@ -90,10 +91,15 @@ public class GameManager:MonoBehaviour
 
     public void Resume()
     {
-        pauseMenu.SetActive(false);
         pauseMenu.GetComponent<Animator>().Play("PauseFadeOut");
+        Invoke("HidePauseMenu", 0.5f);
         // Goes back to the speed that was active before the pause rather than to 1x.
         Time.timeScale = gameSpeed[currentSpeedIterator % gameSpeed.Length];
+    }
+
+    void HidePauseMenu()
+    {
+        pauseMenu.SetActive(false);
     }
 
     public void Restart()

@@ -62,7 +62,10 @@ namespace UnityEngine
             invokes.RemoveAll(i => i.owner.dead);
             foreach (Invoke i in invokes.Where(i => Running(i.owner) && i.due <= Time.time).ToList())
             {
-                i.due += i.rate;
+                if (i.rate > 0f)
+                    i.due += i.rate;
+                else
+                    invokes.Remove(i);
                 Call(i.owner, i.method);
             }
             routines.RemoveAll(c => c.owner.dead);

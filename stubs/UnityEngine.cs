@@ -169,6 +169,11 @@ namespace UnityEngine
             return coroutine;
         }
 
+        public void Invoke(string methodName, float time)
+        {
+            InvokeRepeating(methodName, time, 0f);
+        }
+
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
             Engine.invokes.Add(new Engine.Invoke { owner = this, method = Engine.Method(GetType(), methodName), due = Time.time + time, rate = repeatRate });

@@ -262,8 +262,9 @@ public class GameTests
         Scene.Wait(1f);
         Assert.Equal(before, Enemies()[0].transform.position);
         Scene.gm.Resume();
-        Assert.False(Scene.gm.pauseMenu.activeSelf);
         Assert.Equal(2f, Time.timeScale);
+        Scene.Wait(1f);
+        Assert.False(Scene.gm.pauseMenu.activeSelf);
     }
 
     [Fact]
