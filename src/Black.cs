@@ -145,7 +145,7 @@ public class Black:MonoBehaviour
     }
     void Shoot()
     {
-        GameObject bulletGO = (GameObject)Instantiate(bulletPrefab, firePoint.position, firePoint.rotation);
+        GameObject bulletGO = Instantiate(bulletPrefab, firePoint.position, firePoint.rotation);
         Bullet bullet = bulletGO.GetComponent<Bullet>();
 
         bulletGO.transform.SetParent(GameObject.Find("Canvas").transform);

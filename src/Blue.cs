@@ -165,7 +165,7 @@ public class Blue:MonoBehaviour
             return;
         }
 
-        GameObject bulletGO = (GameObject)Instantiate(bulletPrefab, firePoint.position, firePoint.rotation);
+        GameObject bulletGO = Instantiate(bulletPrefab, firePoint.position, firePoint.rotation);
         SlowBullet bullet = bulletGO.GetComponent<SlowBullet>();
 
         bulletGO.transform.SetParent(GameObject.Find("Canvas").transform);

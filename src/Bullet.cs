@@ -46,7 +46,7 @@ public class Bullet:MonoBehaviour
     }
     void HitTarget()
     {
-        GameObject effectIns = (GameObject)Instantiate(impactEffect, transform.position, transform.rotation);
+        GameObject effectIns = Instantiate(impactEffect, transform.position, transform.rotation);
         Image[] imageFromEffect = effectIns.GetComponentsInChildren<Image>();
         foreach (var item in imageFromEffect)
         {
