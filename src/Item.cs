@@ -20,7 +20,7 @@ public class Item:MonoBehaviour
     {
         costText = transform.parent.GetComponentInChildren<Text>();
         gm = FindObjectOfType<GameManager>();
-        levels[(level - 1)].gameObject.SetActive(true);
+        levels[level - 1].SetActive(true);
     }
 
     /// <summary>
@@ -48,9 +48,9 @@ public class Item:MonoBehaviour
         // The level is capped at 6, which matches the six level visuals.
         if (level + 1 < 7)
         {
-            levels[(level - 1)].gameObject.SetActive(false);
+            levels[level - 1].SetActive(false);
             level++;
-            levels[(level - 1)].gameObject.SetActive(true);
+            levels[level - 1].SetActive(true);
         }
     }
 }

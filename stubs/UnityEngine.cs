@@ -99,7 +99,6 @@ namespace UnityEngine
         internal override bool dead { get { return destroyed; } }
         public string tag { get; set; } = "Untagged";
         public Transform transform { get; }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get; private set; } = true;
         public bool activeInHierarchy { get { return activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
 
