@@ -128,12 +128,12 @@ public class WaveSpawner:MonoBehaviour
 
     private void SpawnEnemy(int num)
     {
-        GameObject bulletGo = Instantiate(enemy, spawnPoint.position, spawnPoint.rotation);
+        GameObject newEnemy = Instantiate(enemy, spawnPoint.position, spawnPoint.rotation);
         // Uses the same range as the wave size, so enemy hp grows with the wave number.
-        bulletGo.GetComponent<Enemy>().hp = UnityEngine.Random.Range(waveIndex - waveIndex / 10, waveIndex + waveIndex / 10);
+        newEnemy.GetComponent<Enemy>().hp = UnityEngine.Random.Range(waveIndex - waveIndex / 10, waveIndex + waveIndex / 10);
 
-        bulletGo.transform.SetParent(this.transform);
-        bulletGo.transform.localScale = this.transform.localScale;
+        newEnemy.transform.SetParent(this.transform);
+        newEnemy.transform.localScale = this.transform.localScale;
 
         if(waveIndex > 10)
         {
@@ -141,9 +141,9 @@ public class WaveSpawner:MonoBehaviour
             int rng = UnityEngine.Random.Range(1, 100);
             if(rng < 15)
             {
-                bulletGo.GetComponent<Enemy>().startSpeed *= 1.4f;
-                bulletGo.GetComponent<UnityEngine.UI.Image>().sprite = Green;
-                bulletGo.GetComponentsInChildren<UnityEngine.UI.Image>()[1].sprite = Green;
+                newEnemy.GetComponent<Enemy>().startSpeed *= 1.4f;
+                newEnemy.GetComponent<UnityEngine.UI.Image>().sprite = Green;
+                newEnemy.GetComponentsInChildren<UnityEngine.UI.Image>()[1].sprite = Green;
             }
 
         }
@@ -154,18 +154,18 @@ public class WaveSpawner:MonoBehaviour
             int rng = UnityEngine.Random.Range(1, 100);
             if(rng < 10)
             {
-                bulletGo.GetComponent<Enemy>().speed *= 1.3f;
-                bulletGo.GetComponent<UnityEngine.UI.Image>().sprite = Green;
-                bulletGo.GetComponentsInChildren<UnityEngine.UI.Image>()[1].sprite = Green;
+                newEnemy.GetComponent<Enemy>().speed *= 1.3f;
+                newEnemy.GetComponent<UnityEngine.UI.Image>().sprite = Green;
+                newEnemy.GetComponentsInChildren<UnityEngine.UI.Image>()[1].sprite = Green;
 
             }
             else if(rng < 17)
             {
                 // Both bounds are floats, so the upper bound is inclusive here. The result is then
                 // stored in hp.
-                bulletGo.GetComponent<Enemy>().hp = UnityEngine.Random.Range((waveIndex - waveIndex / 10)*1.75f, (waveIndex + waveIndex / 10)*2f); ;
-                bulletGo.GetComponent<UnityEngine.UI.Image>().sprite = Gray;
-                bulletGo.GetComponentsInChildren<UnityEngine.UI.Image>()[1].sprite = Gray;
+                newEnemy.GetComponent<Enemy>().hp = UnityEngine.Random.Range((waveIndex - waveIndex / 10)*1.75f, (waveIndex + waveIndex / 10)*2f); ;
+                newEnemy.GetComponent<UnityEngine.UI.Image>().sprite = Gray;
+                newEnemy.GetComponentsInChildren<UnityEngine.UI.Image>()[1].sprite = Gray;
             }
         }
     }
