@@ -163,7 +163,7 @@ public class WaveSpawner:MonoBehaviour
             {
                 // Both bounds are floats, so the upper bound is inclusive here. The result is then
                 // stored in hp.
-                newEnemy.GetComponent<Enemy>().hp = UnityEngine.Random.Range((waveIndex - waveIndex / 10)*1.75f, (waveIndex + waveIndex / 10)*2f); ;
+                newEnemy.GetComponent<Enemy>().hp = UnityEngine.Random.Range((waveIndex - waveIndex / 10)*1.75f, (waveIndex + waveIndex / 10)*2f);
                 newEnemy.GetComponent<UnityEngine.UI.Image>().sprite = Gray;
                 newEnemy.GetComponentsInChildren<UnityEngine.UI.Image>()[1].sprite = Gray;
             }
@@ -176,11 +176,10 @@ public class WaveSpawner:MonoBehaviour
     /// </summary>
     private int CalculateBossHp()
     {
-        int hp = waveIndex;
         float div = 1f;
         if (waveIndex >= 30)
             div += (waveIndex - 30) / 100f;
 
-        return (int)((hp * hp) / div);
+        return (int)((waveIndex * waveIndex) / div);
     }
 }
