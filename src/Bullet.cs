@@ -48,13 +48,13 @@ public class Bullet:MonoBehaviour
     {
         GameObject effectIns = Instantiate(impactEffect, transform.position, transform.rotation);
         Image[] imageFromEffect = effectIns.GetComponentsInChildren<Image>();
-        foreach (var item in imageFromEffect)
+        foreach (var image in imageFromEffect)
         {
             // The impact effect takes on the bullet's own Image colour.
-            item.color = GetComponent<Image>().color;
+            image.color = GetComponent<Image>().color;
         }
         effectIns.transform.SetParent(GameObject.Find("Canvas").transform);
-        effectIns.transform.position = target.transform.position;
+        effectIns.transform.position = target.position;
         effectIns.transform.localScale = new Vector3(1, 1, 1);
 
         // The effect removes itself after 0.4 s whether the bullet explodes or not.
